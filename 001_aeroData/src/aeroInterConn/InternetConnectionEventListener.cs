@@ -1,0 +1,8 @@
+namespace aeroInterConn
+{
+    //Event listener interface InternetConnectionEventListener
+    public interface InternetConnectionEventListener
+    {
+        void InternetConnectionChanged();
+    }
+}
