@@ -1,6 +1,6 @@
 using System;
 
-public class StringDecoder
+public partial class StringDecoder
 {
     public StringDecoder() { }
 

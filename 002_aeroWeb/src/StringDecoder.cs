@@ -1,6 +1,6 @@
 using System.IO.Compression;
 
-public class StringDecoder
+public partial class StringDecoder
 {
     public static string DecodeString(string s)
     {

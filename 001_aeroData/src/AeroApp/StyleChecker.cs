@@ -80,7 +80,7 @@ namespace AeroApp {
         {
             if (shopModel != null)
             {
-                string homePath = shopModel.HomeElement;
+                string homePath = shopModel.HomeElement.ElementIconPath;
             }
             return true;
         }

@@ -3,7 +3,6 @@ using System.Net;
 using System.IO;
 using System.Windows.Forms;
 using aeroData;
-using aeroData.ConvertData;
 using aeroData.DataModel;
 using aeroLang;
 using aeroManager;

@@ -788,10 +788,10 @@ namespace aeroData.DataModel
 						continue;
 					switch (product.FSType)
 					{
-						case PR_FS_TYPE.PR_FSX:
+						case PR_FS_TYPE.FSXVersion:
 							product.NewVersion = productVersion.FSXVersion;
 							break;
-						case PR_FS_TYPE.PR_FS9:
+						case PR_FS_TYPE.FS9Version:
 							product.NewVersion = productVersion.FS9Version;
 							break;
 					}

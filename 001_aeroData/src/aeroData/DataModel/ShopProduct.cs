@@ -177,7 +177,7 @@ namespace aeroData.DataModel
                 String retVal = "";
                 switch (bShop)
                 {
-                    case PR_BSHOP.PR_BSHOP_UNDEFINED:
+                    case PR_BSHOP.PR_BSHOP_UNDEF:
                         retVal = "";
                         break;
                     case PR_BSHOP.PR_BSHOP_OTHER:

@@ -1,0 +1,8 @@
+namespace aeroLang
+{
+    //Event listener interface for language changes
+    public interface IEventListener
+    {
+        void InformCultureChanged();
+    }
+}
