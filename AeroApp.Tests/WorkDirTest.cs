@@ -27,7 +27,7 @@ namespace AeroApp.Tests
 
         protected WorkDirTest()
         {
-            WorkDir = Path.Combine(Path.GetTempPath(), "AeroAppTest_" + Guid.NewGuid().ToString("N"));
+            WorkDir = Path.Combine(Path.GetTempPath(), "AeroApp.Test_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(WorkDir);
             Directory.SetCurrentDirectory(WorkDir);
         }

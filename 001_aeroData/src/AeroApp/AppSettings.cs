@@ -40,5 +40,14 @@ namespace AeroApp
                 return ((string)(this[StringDecoder.Decode("sKeyHWVersion")]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string FtpAddress {
+            get {
+                return ((string)(this["FtpAddress"]));
+            }
+        }
     }
 }

@@ -30,6 +30,16 @@ namespace aeroInfo
 
         byte[] UserName = { (byte)0x66, (byte)0x74, (byte)0x70, (byte)0x5F, (byte)0x75, (byte)0x73, (byte)0x65, (byte)0x72 };
 
+        // the FTP address of the settings when set, else the built-in one
+        string FtpDirName
+        {
+            get
+            {
+                string address = AeroApp.AppSettings.Default.FtpAddress;
+                return (address != "") ? address : EnData.GetString(DirName);
+            }
+        }
+
         public void InitForProdInfo()
         {
             InitTmpFTPDownloadDir();
@@ -51,7 +61,7 @@ namespace aeroInfo
         public bool InitTmpFTPDownloadDir()
         {
             DownLoadWebDir = Directory.GetCurrentDirectory();
-            DownLoadWebDir += @"\";
+            DownLoadWebDir += @"\FTPDownload\";
 
             bool isExists = Directory.Exists(DownLoadWebDir);
             if (!isExists)
@@ -69,7 +79,7 @@ namespace aeroInfo
         public bool InitTmpFTPUploadDir()
         {
             UploadWebDir = Directory.GetCurrentDirectory();
-            UploadWebDir += @"\";
+            UploadWebDir += @"\FTPUpload\";
 
             bool isExists = Directory.Exists(UploadWebDir);
             if (!isExists)
@@ -89,7 +99,7 @@ namespace aeroInfo
         public bool DeleteTmpFTPDownloadDir()
         {
             DownLoadWebDir = Directory.GetCurrentDirectory();
-            DownLoadWebDir += @"\";
+            DownLoadWebDir += @"\FTPDownload\";
 
             try
             {
@@ -110,7 +120,7 @@ namespace aeroInfo
         public bool DeleteTmpFTPUploadDir()
         {
             UploadWebDir = Directory.GetCurrentDirectory();
-            UploadWebDir += @"\";
+            UploadWebDir += @"\FTPUpload\";
 
             try
             {
@@ -170,7 +180,7 @@ namespace aeroInfo
         {
             FileInfo fileInf = new FileInfo(filepath);
 
-            string uri = EnData.GetString(DirName) + fileInf.Name;
+            string uri = FtpDirName + fileInf.Name;
             FtpWebRequest reqFTP;
             reqFTP = (FtpWebRequest)WebRequest.Create(new Uri(uri));
             reqFTP.Credentials = new NetworkCredential(EnData.GetString(UserName), EnData.GetString(FtpPass));
@@ -218,7 +228,7 @@ namespace aeroInfo
         public bool Download(string FilePath)
         {
             bool isSuccessful = true;
-            string uri = EnData.GetString(DirName) + FilePath;
+            string uri = FtpDirName + FilePath;
             FtpWebRequest reqFTP;
 
             FileStream outputStream = null;
@@ -283,7 +293,7 @@ namespace aeroInfo
 
             try
             {
-                reqFTP = (FtpWebRequest)WebRequest.Create(new Uri(EnData.GetString(DirName)));
+                reqFTP = (FtpWebRequest)WebRequest.Create(new Uri(FtpDirName));
                 reqFTP.UseBinary = true;
                 reqFTP.Credentials = new NetworkCredential(EnData.GetString(UserName), EnData.GetString(FtpPass));
                 reqFTP.Method = WebRequestMethods.Ftp.ListDirectory;
@@ -300,7 +310,7 @@ namespace aeroInfo
                         if (sTmpLine[sTmpLine.Length - 1] == sDir)
                         {
                             result.Append(line);
-                            result.Append("\r\n");
+                            result.Append("\n");
                         }
                     }
                     line = reader.ReadLine();
@@ -337,7 +347,7 @@ namespace aeroInfo
 
             Stream outputStream = null;
             Stream downloadStream = null;
-            string downFilePath = startupPath + @"/" + downFile;
+            string downFilePath = startupPath + "." + downFile;
             try
             {
                 WebRequest request = WebRequest.Create(localRemoteInfoFileURI);

@@ -62,7 +62,7 @@ namespace aeroInfo
         public bool InitNewVersionDir()
         {
             NewVersionDirString = Directory.GetCurrentDirectory();
-            NewVersionDirString += @"\";
+            NewVersionDirString += @"\NewVersion\";
             try
             {
                 bool isExists = Directory.Exists(NewVersionDirString);
@@ -84,7 +84,7 @@ namespace aeroInfo
         public bool DeleteNewVersionDir()
         {
             NewVersionDirString = Directory.GetCurrentDirectory();
-            NewVersionDirString += @"\";
+            NewVersionDirString += @"\NewVersion\";
 
             try
             {
@@ -200,7 +200,7 @@ namespace aeroInfo
                 string DownloadDotString = "";
                 string ClientVersionNumString = GetVersionNumFromString(ClientVersionDotString);
                 NewVersionDirString = Directory.GetCurrentDirectory();
-                NewVersionDirString += @"\";
+                NewVersionDirString += @"\NewVersion\";
 
                 bool isExists = Directory.Exists(NewVersionDirString);
                 if (isExists)
@@ -210,7 +210,7 @@ namespace aeroInfo
                     {
                         string CheckVersionFilePath = "";
 
-                        bool bDone = GetDotVersionFromFileName(NextVersionFile, ref CheckVersionFilePath);
+                        bool bDone = GetDotVersionFromFileName(Path.GetFileName(NextVersionFile), ref CheckVersionFilePath);
                         string CheckVersionNumString = GetVersionNumFromString(CheckVersionFilePath);
 
                         if ((String.Compare(CheckVersionNumString, DownloadDotString) > 0) &&
@@ -274,7 +274,7 @@ namespace aeroInfo
                 builder.Append(chars[i]);
 
                 if (i < chars.Length - 1)
-                    builder.Append('/');
+                    builder.Append('.');
             }
             return builder.ToString();
         }
