@@ -65,6 +65,10 @@ namespace AeroApp.Tests
             Assert.Equal(ShopProduct.sProtectStates[2], product.ProtectState);
             Assert.Equal("#FFB22222", product.ElementForeground);
             Assert.EndsWith("Key_Activation.png", product.ProtectStateIconPath);
+
+            product.NewDataState = "1";
+            Assert.EndsWith("error.ico", product.NewDataStateIconPath);
+            Assert.Null(NewModel().AddProduct("AeroNoPathProduct", "", ""));
         }
 
         [Fact]
@@ -110,12 +114,16 @@ namespace AeroApp.Tests
             ShopProduct empty = new ShopProduct("AeroEmptyProduct");
             empty.ProductPath = Path.Combine(WorkDir, "Missing");
             empty.FindAESTrafficFile();
+            empty.FindPDFFiles();
+            empty.FindEXEFiles();
             Assert.False(empty.IsFindAESTrafficFile);
             Assert.Equal("", empty.AESTrafficFile);
+            Assert.False(empty.IsFindManualFile);
+            Assert.Empty(empty.EXEFiles);
         }
 
         [Fact]
-        public void UninstallStartsTheQuotedProgramWithItsArguments()
+        public void UninstallStartsTheProgramWithItsArguments()
         {
             string trace = Path.Combine(WorkDir, "trace.txt");
             string script = Path.Combine(WorkDir, "unins000.sh");
@@ -130,8 +138,11 @@ namespace AeroApp.Tests
 
             product.ProductUninstallFile = "\"" + Path.Combine(WorkDir, "missing.sh") + "\" /SILENT";
             Assert.False(product.Uninstall());
-            product.ProductUninstallFile = script + " /SILENT";
-            Assert.False(product.Uninstall());
+            File.Delete(trace);
+            product.ProductUninstallFile = script + " /VERYSILENT";
+            Assert.True(product.Uninstall());
+            for (int i = 0; i < 50 && !File.Exists(trace); i++) Thread.Sleep(100);
+            Assert.Equal("/VERYSILENT", File.ReadAllText(trace).Trim());
         }
 
         [Fact]
@@ -175,6 +186,10 @@ namespace AeroApp.Tests
             Assert.False(other.IsFindNewVersion);
             Assert.Equal("", other.ElementNewInfo);
             Assert.Equal(0, model.FindArticleNumberAndSetNewVersion(new ProductVersionUpdate("1001-0.9")));
+
+            product.Version = "1.9";
+            Assert.Equal(1, model.FindArticleNumberAndSetNewVersion(new ProductVersionUpdate("1001-Version-FS09-1.5,Version-FSX-1.10(2026)")));
+            Assert.Equal("1.10", product.NewVersion);
         }
 
         [Fact]
@@ -184,11 +199,13 @@ namespace AeroApp.Tests
 
             InternetConnectionProvider.Instance.InternetConnection = true;
             Assert.True(model.HomeElement.InternetConnection);
-            Assert.Equal("verbunden", model.HomeElement.InternetConnectionInfoText);
+            Assert.Equal("Internet: verbunden", model.HomeElement.InternetConnectionInfoText);
+            Assert.EndsWith(@"resource\icon\onIcon.png", model.HomeElement.InternetConnectionItemPath);
 
             InternetConnectionProvider.Instance.InternetConnection = false;
             Assert.False(model.HomeElement.InternetConnection);
-            Assert.Equal("Internet: ", model.HomeElement.InternetConnectionInfoText);
+            Assert.Equal("Internet: nicht verbunden", model.HomeElement.InternetConnectionInfoText);
+            Assert.EndsWith(@"resource\icon\offIcon.png", model.HomeElement.InternetConnectionItemPath);
         }
     }
 }

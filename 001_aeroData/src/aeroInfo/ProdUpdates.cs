@@ -64,7 +64,7 @@ namespace aeroInfo
                 bool file = (line != "");
                 if (file)
                 {
-                    myNewVersionList += "" + line + ":";
+                    myNewVersionList += "" + line + ";";
                 }
 
             }
@@ -77,6 +77,8 @@ namespace aeroInfo
         public void UpdateNewVersionList(string iList)
         {
             string[] items = iList.Split(new char[] { ';' });
+            myNumUpdates = 0;
+            myNumUpdItms = 0;
             foreach (string item in items)
             {
                 if (item != "")
@@ -110,6 +112,8 @@ namespace aeroInfo
             WebResponse resp = null;
             StreamReader reader = null;
 
+            myNewVersionList = "";
+            myError = "";
             myArticleNumberList = fShop.GetArticleNumberList();
             if (myArticleNumberList == "")
             {

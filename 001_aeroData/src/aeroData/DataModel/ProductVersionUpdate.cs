@@ -31,7 +31,7 @@ namespace aeroData.DataModel
 			string[] cuts;
 			string optsource;
 
-			cuts = source.Split( new char[] { '-' } );
+			cuts = source.Split( new char[] { '-' }, 2 );
 			if ( cuts.Length > 1 )
 			{
 				Art    = cuts[ 0 ];
@@ -58,14 +58,14 @@ namespace aeroData.DataModel
 			int index1 = source.IndexOf( "Version-FS09-" );
 			if ( index1 != -1 )
 			{
-				FS9 = CutVersion( source );
+				FS9 = CutVersion( source.Substring( index1 + "Version-FS09-".Length ) );
 			}
 			else
 			{
 				int index2 = source.IndexOf( "Version-FSX-" );
 				if ( index2 != -1 )
 				{
-					FSX = CutVersion( source );
+					FSX = CutVersion( source.Substring( index2 + "Version-FSX-".Length ) );
 				}
 			}
 		}

@@ -71,7 +71,9 @@ namespace aeroData.DataModel
                     currDirectory + @"resource\icon\";
 
                 if (internetConnection == true)
-                    internetConnIconPath = currDirectory + @"onIcon.png";
+                    internetConnIconPath += @"onIcon.png";
+                else
+                    internetConnIconPath += @"offIcon.png";
 
                 return internetConnIconPath;
             }
@@ -84,7 +86,9 @@ namespace aeroData.DataModel
                 string internetConnInfoText = "Internet: ";
 
                 if (internetConnection == true)
-                    internetConnInfoText = "verbunden";
+                    internetConnInfoText += "verbunden";
+                else
+                    internetConnInfoText += "nicht verbunden";
 
                 return internetConnInfoText;
             }

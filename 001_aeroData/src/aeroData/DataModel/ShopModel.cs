@@ -323,7 +323,7 @@ namespace aeroData.DataModel
 			int sizeBuffer = buffer.Length;
 			for (int i = 0; (i < sizeBuffer); i++)
 			{
-				char charInput = buffer[0];
+				char charInput = buffer[i];
 				if (charInput == '{')
 				{
 					ret = false;
@@ -483,7 +483,7 @@ namespace aeroData.DataModel
 			}
 			catch (SystemException exc)                
 			{
-				MessageBox.Show("Fehler Registry Reader Init with code: ", exc.ToString());
+				MessageBox.Show("Fehler Registry Reader Init with code: " + exc.ToString());
 				WriteLogString("Fehler Registry Reader Init with code: ", exc.ToString());
 			}
 			return true;
@@ -518,6 +518,10 @@ namespace aeroData.DataModel
 			if ((!flagFound))
 			{
 				category = AddCategory(strFilePath);
+			}
+			if (category == null)
+			{
+				return null;
 			}
 			category.SubElements.Add(newProduct);
 			newProduct.ParentCategory = category;
@@ -658,14 +662,17 @@ namespace aeroData.DataModel
 						if ((productSubKey == null))
 							continue;
 						productSubKey.SetValue(regDataStateFile, "");
+						productSubKey.Close();
 						product.NewDataState = "";
 						break;
 					}
+					rkeyCfg.Close();
 				}                
 			}
 			catch ( Exception Exc )
 			{
 				Console.WriteLine( Exc.ToString() );
+				return false;
 			}
 			return true;
 		}
@@ -720,14 +727,17 @@ namespace aeroData.DataModel
 						if ((subkey == null))
 							continue;
 						subkey.SetValue(regActivationKey, product.KeyNewActProd);
+						subkey.Close();
 						product.KeyRegActProd = product.KeyNewActProd;
 						break;
 					}
+					rkeyCfg.Close();
 				}                
 			}
 			catch ( Exception Exc )
 			{
 				Console.WriteLine( Exc.ToString() );
+				return false;
 			}
 			return true;
 		}

@@ -107,7 +107,11 @@ namespace aeroData.DataModel
             set
             {
                 newVersion = value;
-                isFindNewVersion = newVersion.CompareTo(version) > 0;
+                System.Version newVer, oldVer;
+                if (System.Version.TryParse(newVersion, out newVer) && System.Version.TryParse(version, out oldVer))
+                    isFindNewVersion = newVer > oldVer;
+                else
+                    isFindNewVersion = newVersion.CompareTo(version) > 0;
                 if (isFindNewVersion)
                 {
                     ElementNewInfo = "+";
@@ -221,10 +225,10 @@ namespace aeroData.DataModel
         {
             get
             { 
-                if (newDataState == "")
+                if (newDataState != "")
                     newDataStateLong = aeroLang.MultiLanguageProvider.Instance.GetValue("Remote/Server_Not_Found", "");
-                else if (newDataState == string.Empty)
-                    newDataStateLong = aeroLang.MultiLanguageProvider.Instance.GetValue("Remote/Server_Not_Found", "");
+                else
+                    newDataStateLong = "";
                 return newDataStateLong; 
             }
 
@@ -242,7 +246,7 @@ namespace aeroData.DataModel
                 string RootPath = System.IO.Directory.GetCurrentDirectory() + "\\Icons\\";
                 if (newDataState == "")
                     newDataStateIconPath = RootPath + "ok.png";
-                else if (newDataState == string.Empty)
+                else
                     newDataStateIconPath = RootPath + "error.ico";
                 return newDataStateIconPath;
             }
@@ -478,7 +482,7 @@ namespace aeroData.DataModel
                 System.Console.WriteLine(e.ToString());
             }
 
-            string[] t = pdfst.Split(';');
+            string[] t = pdfst.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             PDFFiles = t;
         }
 
@@ -525,7 +529,7 @@ namespace aeroData.DataModel
                 System.Console.WriteLine(e.ToString());
             }
 
-            string[] t = exestr.Split(';');
+            string[] t = exestr.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             EXEFiles = t;
         }
 
@@ -661,6 +665,7 @@ namespace aeroData.DataModel
                     p.StartInfo.FileName = target;
                     p.StartInfo.Arguments = args;
                     p.Start();
+                    p.Dispose();
                 }
             }
             
@@ -677,6 +682,17 @@ namespace aeroData.DataModel
                 target = (string)obj;
                 args = words[2];
                 retVal = true;
+            }
+            else
+            {
+                // without quotes: the longest part before a blank that names a file is the program
+                string[] parts = ustring.Split(' ');
+                for (int i = parts.Length; (i > 0) && !retVal; i--)
+                {
+                    target = string.Join(" ", parts, 0, i);
+                    args = string.Join(" ", parts, i, parts.Length - i);
+                    retVal = System.IO.File.Exists(target);
+                }
             }
 
             return retVal;
