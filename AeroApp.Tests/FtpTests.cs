@@ -105,6 +105,7 @@ namespace AeroApp.Tests
             nextStart.Init(model);
             Assert.True(nextStart.CheckLocalVersionUpdate());
             Assert.EndsWith("AeroApp_Setup_2000.exe", nextStart.NewVersionFileName);
+            nextStart.DeleteNewVersionDir();
             Assert.Equal("keep", File.ReadAllText("AeroApp.exe.config"));
         }
 

@@ -238,8 +238,6 @@ namespace aeroInfo
             string PathName = DirPath + @"/" + FilePath;
             try
             {
-                outputStream = new FileStream(PathName, FileMode.Create, FileAccess.Write);
-
                 reqFTP = (FtpWebRequest)WebRequest.Create(new Uri(uri));
                 reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;
                 reqFTP.UseBinary = true;
@@ -248,6 +246,7 @@ namespace aeroInfo
 
                 response = (FtpWebResponse)reqFTP.GetResponse();
                 ftpStream = response.GetResponseStream();
+                outputStream = new FileStream(PathName, FileMode.Create, FileAccess.Write);
                 long cl = response.ContentLength;
                 int bufferSize = 2048;
                 int readCount;
@@ -316,8 +315,8 @@ namespace aeroInfo
                     line = reader.ReadLine();
                 }
 
-                result.Remove(result.ToString().LastIndexOf('\n'), 1);
-                downloadFiles = result.ToString().Split(new char[] { '\n' });
+                if (result.Length > 0) result.Remove(result.ToString().LastIndexOf('\n'), 1);
+                downloadFiles = result.ToString().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
             catch (Exception ex)
             {
