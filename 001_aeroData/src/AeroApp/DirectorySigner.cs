@@ -37,7 +37,7 @@ namespace AeroApp
         public bool ReadSignDirFiles(string aSignDir)
         {
             char[] cSignDir = new char[1000];
-            cSignDir = aSignDir.ToCharArray();
+            cSignDir = (aSignDir + "\0").ToCharArray();
             Int32 nSignDirSize = 10;
             StringBuilder strBuilder = new StringBuilder(nSignDirSize);
             for (Int32 i = 0; i < (nSignDirSize - 1); i++)
@@ -57,11 +57,11 @@ namespace AeroApp
             }
 
             char[] cSignDir = new char[1000];
-            cSignDir = aSignDir.ToCharArray();
+            cSignDir = (aSignDir + "\0").ToCharArray();
             char[] cPrivateKeyFilesPath = new char[300];
-            cPrivateKeyFilesPath = anXmlPrivateKeyFilesPath.ToCharArray();
+            cPrivateKeyFilesPath = (anXmlPrivateKeyFilesPath + "\0").ToCharArray();
             char[] cPublicKeyFilesPath = new char[300];
-            cPublicKeyFilesPath = anXmlPublicKeyFilesPath.ToCharArray();
+            cPublicKeyFilesPath = (anXmlPublicKeyFilesPath + "\0").ToCharArray();
 
             Int32 nSignDirSize = 10;
             StringBuilder strSignDirBuilder = new StringBuilder(nSignDirSize);
@@ -71,7 +71,7 @@ namespace AeroApp
             }
             strSignDirBuilder.Append('\0');
 
-            SignDirFilesDLL(cSignDir, cPrivateKeyFilesPath, cPublicKeyFilesPath, strSignDirBuilder, nSignDirSize, 0);
+            SignDirFilesDLL(cSignDir, cPublicKeyFilesPath, cPrivateKeyFilesPath, strSignDirBuilder, nSignDirSize, 0);
 
             return true;
         }
@@ -84,9 +84,9 @@ namespace AeroApp
             }
 
             char[] cEncryptedDir = new char[300];
-            cEncryptedDir = aEncryptedDir.ToCharArray();
+            cEncryptedDir = (aEncryptedDir + "\0").ToCharArray();
             string strCallHashWord = @"6E63726F";
-            char[] cCallHashWord = strCallHashWord.ToCharArray();
+            char[] cCallHashWord = (strCallHashWord + "\0").ToCharArray();
 
             Int32 nSignDirSize = 10;
             StringBuilder strSignDirBuilder = new StringBuilder(nSignDirSize);
@@ -109,9 +109,9 @@ namespace AeroApp
             }
 
             char[] cDecryptDir = new char[300];
-            cDecryptDir = aDecryptDir.ToCharArray();
+            cDecryptDir = (aDecryptDir + "\0").ToCharArray();
             string strCallHashWord = @"6E63726F";
-            char[] cCallHashWord = strCallHashWord.ToCharArray();
+            char[] cCallHashWord = (strCallHashWord + "\0").ToCharArray();
 
             Int32 nSignDirSize = 10;
             StringBuilder strSignDirBuilder = new StringBuilder(nSignDirSize);
