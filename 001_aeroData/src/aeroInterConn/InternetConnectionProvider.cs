@@ -70,7 +70,8 @@ namespace aeroInterConn
         {
             // May run in workerThread.
 
-            WeakReference[] weakListeners = listeners.ToArray();
+            WeakReference[] weakListeners;
+            lock (listeners) weakListeners = listeners.ToArray();
 
             for (int i = 0; i < weakListeners.Length; i++)
             {
@@ -79,7 +80,7 @@ namespace aeroInterConn
 
                 if (listener == null)
                 {
-                    listeners.Remove(weakListener);
+                    lock (listeners) listeners.Remove(weakListener);
                     continue;
                 }
 
@@ -95,19 +96,20 @@ namespace aeroInterConn
         public void AddListener(InternetConnectionEventListener listener)
         {
             WeakReference weakListener = new WeakReference(listener, true);            
-            listeners.Add(weakListener);
+            lock (listeners) listeners.Add(weakListener);
         }
 
         public void RemoveListener(InternetConnectionEventListener listener)
         {
-            WeakReference[] weakListeners = listeners.ToArray();
+            WeakReference[] weakListeners;
+            lock (listeners) weakListeners = listeners.ToArray();
 
             for (int i = 0; i < weakListeners.Length; i++)
             {
                 WeakReference weakListener = weakListeners[i];
                 if (weakListener.Target == listener)
                 {
-                    listeners.Remove(weakListener);
+                    lock (listeners) listeners.Remove(weakListener);
                     continue;
                 }
             }

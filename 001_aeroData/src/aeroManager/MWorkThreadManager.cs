@@ -63,6 +63,7 @@ namespace aeroManager
         public void Init()
         {
             Reset();
+            _isBreak = false;
 
             BreakThreadMessage += refBreakThreadMessage;      
             MessageListener.Instance.UpdateMessage = updateMessageFunc;

@@ -41,8 +41,11 @@ namespace aeroManager
 			}
 			if ( (progressvalue != 0) && (nextprogressvalue != 0) )
 			{
-				ProgressValue = progressvalue;
-				NextProgressValue = nextprogressvalue;
+				lock (this)
+				{
+					ProgressValue = progressvalue;
+					NextProgressValue = nextprogressvalue;
+				}
 			}
 		}
 
@@ -99,9 +102,12 @@ namespace aeroManager
 				}
 
 				if (m_AutoStep == 0) continue;
-				if( ProgressValue < NextProgressValue ) 
+				lock (this)
 				{
-					ProgressValue = ProgressValue + AutoStep; // 0.1 sec each
+					if( ProgressValue < NextProgressValue ) 
+					{
+						ProgressValue = ProgressValue + AutoStep; // 0.1 sec each
+					}
 				}
 			}
 		}
