@@ -13,7 +13,7 @@ namespace aeroInfo
     {
         public DRequestMessage RequestMessage;
 
-        public void DummyRequestMessage(string iStr, int iX, int iI, int iWidth)
+        public void DummyRequestMessage(string message, int progressvalue, int autostep, int nextprogressvalue)
         {
         }
         private ShopModel fShop;

@@ -46,7 +46,7 @@ namespace aeroData.DataModel
 				return homeElement;
 			}
 		}
-		public void DummyRequestMessage(string strMessage, int by, int @do, int gv)
+		public void DummyRequestMessage(string message, int progressvalue, int autostep, int nextprogressvalue)
 		{
 		}
 		public MAeroStyle AeroStyle
