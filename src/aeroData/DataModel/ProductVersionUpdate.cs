@@ -39,11 +39,8 @@ namespace aeroData.DataModel
 				string[] optcuts = optsource.Split( new char[] { ',' } );
 				if ( optcuts.Length == 2 )
 				{
-					string opt1, opt2;
-					opt1 = optcuts[ 0 ];
-					ProduKeyNewFSVersion( opt1 );
-					opt2 = optcuts[ 1 ];
-					ProduKeyNewFSVersion( opt2 );
+					ReadNewFSVersion( optcuts[ 0 ] );
+					ReadNewFSVersion( optcuts[ 1 ] );
 				}
 				else if ( optcuts.Length == 1 )
 				{
@@ -53,7 +50,7 @@ namespace aeroData.DataModel
 		}
 
 
-		private void ProduKeyNewFSVersion( string source )
+		private void ReadNewFSVersion( string source )
 		{
 			int index1 = source.IndexOf( "Version-FS09-" );
 			if ( index1 != -1 )

@@ -147,7 +147,7 @@ namespace aeroData.DataModel
 
         public void UpdateLanguage()
         {
-            Language = MultiLanguageProvider.Instance.GetCurLangName(); ;
+            Language = MultiLanguageProvider.Instance.GetCurLangName();
         }
 
         public void UpdateElementInfoText()
@@ -309,9 +309,7 @@ namespace aeroData.DataModel
 
                 foreach (ShopElement sElem in subElements)
                 {
-                    string name = sElem.ElementName;
-
-                    list += name + "\n";
+                    list += sElem.ElementName + "\n";
                 }
 
                 return list;
@@ -334,9 +332,7 @@ namespace aeroData.DataModel
             {
                 string countText = "";
 
-                int langCount = subElements.Count;
-
-                if (langCount == 1)
+                if (subElements.Count == 1)
                     countText = MultiLanguageProvider.Instance.GetValue("MenuItemSearch_1_Text", "");
                 else
                     countText = MultiLanguageProvider.Instance.GetValue("MenuItemSearch_others_Text", "");

@@ -413,20 +413,16 @@ namespace aeroData.DataModel
 							}
 						}
 						string strFSVersion = (string)rsubProdsKey.GetValue(regFScenery);
-						string arrstrSubCat = (string)rsubProdsKey.GetValue(regSubCategory);
-						string arrstr = strGFilePath;
-						if (arrstr == null)
+						string strSubCategory = (string)rsubProdsKey.GetValue(regSubCategory);
+						if (strGFilePath == null)
 						{
-							arrstr = "";
+							strGFilePath = "";
 						}
-						strGFilePath = arrstr;
 						WriteLogString("PRODUKT Name: ", strGFilePath);
-						string arrstr1 = strFSVersion;
-						if (arrstr1 == null)
+						if (strFSVersion == null)
 						{
-							arrstr1 = "";
+							strFSVersion = "";
 						}
-						strFSVersion = arrstr1;
 						WriteLogString("strProdPathVersion Path: ", strFSVersion);
 						if ((strGFilePath == "") && (strFSVersion =="")) 
 						{
@@ -440,8 +436,8 @@ namespace aeroData.DataModel
 						WriteLogString("ProdPath: ", strProdPath);
 						string strNewDataState = (string)rsubProdsKey.GetValue(regDataStateFile);
 						WriteLogString("NEWState: ", strNewDataState);
-						string strAriticelNumber = (string)rsubProdsKey.GetValue(regArticleNumber);
-						WriteLogString("KeyCode: ", strAriticelNumber);
+						string strArticleNumber = (string)rsubProdsKey.GetValue(regArticleNumber);
+						WriteLogString("KeyCode: ", strArticleNumber);
 						string strKeyRegProd = (string)rsubProdsKey.GetValue(regActivationKey);
 						WriteLogString("LocalKeycode: ", string.IsNullOrEmpty(strKeyRegProd) ? "" : "***");
 						string strRelease = (string)rsubProdsKey.GetValue(regRelease);
@@ -454,21 +450,13 @@ namespace aeroData.DataModel
 							newProd.NewDataState = strNewDataState ?? "";
 							newProd.ProductPath = strDestPath ?? "";
 							newProd.ProductUninstallFile = strUndFilePath ?? "";
-							newProd.ArticleNumber = strAriticelNumber ?? "";
-							if (!(strKeyRegProd == ""))
-							{
-								strKeyRegProd = strKeyRegProd;
-							}
-							else
-							{
-								strKeyRegProd = "";
-							}
+							newProd.ArticleNumber = strArticleNumber ?? "";
 							newProd.KeyRegActProd = strKeyRegProd ?? "";
 							newProd.Release = strRelease ?? "";
 							newProd.SerialNumber = strSerNr ?? "";
 							newProd.FSPath = strGFilePath;
 							newProd.Version = strFSVersion;
-							newProd.SubCategory = arrstrSubCat ?? "";
+							newProd.SubCategory = strSubCategory ?? "";
 							newProd.FindAESTrafficFile();
 							newProd.FindPDFFiles();
 							newProd.FindEXEFiles();
@@ -532,8 +520,7 @@ namespace aeroData.DataModel
 			PropertyChangedEventHandler propertyChanged = propertyChangedHandler;
 			if ((propertyChanged != null))
 			{
-				string tmpName = strName;
-				propertyChanged(this, new PropertyChangedEventArgs(tmpName));
+				propertyChanged(this, new PropertyChangedEventArgs(strName));
 			}
 		}
 		public event PropertyChangedEventHandler PropertyChanged
@@ -556,9 +543,7 @@ namespace aeroData.DataModel
 			{
 				if (foundElement.ElementType == @"DCategory")
 				{
-					ShopCategory resultElement = null;
-					resultElement = (ShopCategory)foundElement;
-					return resultElement;
+					return (ShopCategory)foundElement;
 				}
 			}
 			return null;
@@ -745,7 +730,6 @@ namespace aeroData.DataModel
 		{
 			string strNr = "";
 			ObservableCollection<ShopElement> arrayCategories = this.Elements;
-			int nrCategory = arrayCategories.Count;
 			foreach (ShopCategory category in arrayCategories)
 			{
 				ObservableCollection<ShopElement> arrayProducts = category.SubElements;
@@ -765,7 +749,6 @@ namespace aeroData.DataModel
 			string Nrs = "";
 			string strNr = "";
 			ObservableCollection<ShopElement> arrayCategories = this.Elements;
-			int nrCategory = arrayCategories.Count;
 			foreach (ShopCategory category in arrayCategories)
 			{
 				ObservableCollection<ShopElement> arrayProducts = category.SubElements;
@@ -788,7 +771,6 @@ namespace aeroData.DataModel
 		{
 			int nrFound = 0;
 			ObservableCollection<ShopElement> arrayCategories = this.Elements;
-			int nrCategory = arrayCategories.Count;
 			foreach (ShopCategory category in arrayCategories)
 			{
 				ObservableCollection<ShopElement> arrayProducts = category.SubElements;

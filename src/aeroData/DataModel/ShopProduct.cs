@@ -69,14 +69,14 @@ namespace aeroData.DataModel
             set { fsType = value; }
         }
 
-        void DetectFSType(string fsnp)
+        void DetectFSType(string path)
         {
-            if (fsnp.IndexOf("FSX") != -1)
+            if (path.IndexOf("FSX") != -1)
             {
                 FSType = PR_FS_TYPE.FSXVersion;
                 return; 
             }
-            if (fsnp.IndexOf("FS9") != -1)
+            if (path.IndexOf("FS9") != -1)
             {
                 FSType = PR_FS_TYPE.FS9Version;
                 return; 
@@ -139,9 +139,7 @@ namespace aeroData.DataModel
             set
             {
                 release = value;
-                if (release != null)
-                    release = (release == "") ? "" : release; 
-                else
+                if (release == null)
                     release = "";
             }
         }
@@ -439,8 +437,7 @@ namespace aeroData.DataModel
             set
             {
                 pdfFiles = value;
-                int len = pdfFiles.Length;
-                if (len > 0)
+                if (pdfFiles.Length > 0)
                     IsFindManualFile = true;
                 OnPropertyChanged("PDFFiles");
             }
@@ -493,12 +490,11 @@ namespace aeroData.DataModel
             set
             {
                 exeFiles = value;
-                int len = exeFiles.Length;
                 OnPropertyChanged("EXEFiles");
             }
         }
 
-        string RecurseFillEXE(System.IO.DirectoryInfo fpath)
+        string FillEXENames(System.IO.DirectoryInfo fpath)
         {
             string path = "";
             string apath = "";
@@ -521,7 +517,7 @@ namespace aeroData.DataModel
                 if (CheckExistProductPath())
                 {
                     System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(ProductPath);
-                    exestr = RecurseFillEXE(d);
+                    exestr = FillEXENames(d);
                 }
             }
             catch (System.IO.IOException e)
@@ -648,7 +644,7 @@ namespace aeroData.DataModel
         public string ProductUninstallFile
         {
             get { return productUninstallFile; }
-            set { productUninstallFile = value; IsUninstallBtnEnabled = (productUninstallFile != "") ? true : false; OnPropertyChanged("ProductUninstallFile"); }
+            set { productUninstallFile = value; IsUninstallBtnEnabled = productUninstallFile != ""; OnPropertyChanged("ProductUninstallFile"); }
         }
 
         public bool Uninstall()
@@ -678,8 +674,7 @@ namespace aeroData.DataModel
             string[] words = ustring.Split('\"');
             if (words.Count() > 2)
             {
-                object obj = (object)words[1];
-                target = (string)obj;
+                target = words[1];
                 args = words[2];
                 retVal = true;
             }
