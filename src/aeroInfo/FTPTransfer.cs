@@ -191,7 +191,7 @@ namespace aeroInfo
             //获取上传文件大小
             reqFTP.ContentLength = fileInf.Length;
             int buffLength = 2048;
-            byte[] buff = new byte[2048];
+            byte[] buff = new byte[buffLength];
 
             int contentLen;
             FileStream fs = null;
@@ -247,10 +247,9 @@ namespace aeroInfo
                 response = (FtpWebResponse)reqFTP.GetResponse();
                 ftpStream = response.GetResponseStream();
                 outputStream = new FileStream(PathName, FileMode.Create, FileAccess.Write);
-                long cl = response.ContentLength;
                 int bufferSize = 2048;
                 int readCount;
-                byte[] buffer = new byte[2048];
+                byte[] buffer = new byte[bufferSize];
 
                 readCount = ftpStream.Read(buffer, 0, bufferSize);
                 while (readCount > 0)

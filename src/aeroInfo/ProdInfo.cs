@@ -110,14 +110,13 @@ namespace aeroInfo
 					if (b == true)
 					{
 						ObservableCollection<ShopElement>    subelements = m_ShopModelref.Elements;
-						int subelementcount = subelements.Count;
 						foreach (ShopCategory categ in subelements)
 						{
 							string localcategdir = InitLocalCategDir( categ );
 							if ( localcategdir != "" )
 							{
-								ObservableCollection<ShopElement>    subelemets_cat = categ.SubElements;
-								foreach (ShopProduct prod in subelemets_cat)
+								ObservableCollection<ShopElement>    subelements_cat = categ.SubElements;
+								foreach (ShopProduct prod in subelements_cat)
 								{
 									string localproddir = InitLocalProdInfoDirs( prod, localcategdir );
 									if ( localproddir != "" )
@@ -271,12 +270,12 @@ namespace aeroInfo
 			FTPTransfer  fTPTransfer = new FTPTransfer();
 			fTPTransfer.InitForProdInfo();
 			fTPTransfer.DownloadAllFTPFiles( s_ProdInfoDir );
-			ProdInfoStrings = ReadAllSourceStringsFormDir( fTPTransfer.DownloadDir );
+			ProdInfoStrings = ReadAllSourceStringsFromDir( fTPTransfer.DownloadDir );
 			fTPTransfer.Clear();
 		}
 
 
-		private string [] ReadAllSourceStringsFormDir( string localpathstring )
+		private string [] ReadAllSourceStringsFromDir( string localpathstring )
 		{
 			string []      sourcestrings = null;
 			StringBuilder  sb = new StringBuilder();
@@ -389,14 +388,13 @@ namespace aeroInfo
 			if (m_ShopModelref != null)
 			{
 				ObservableCollection<ShopElement>    subelements = m_ShopModelref.Elements;
-				int subelementcount = subelements.Count;
 				foreach (ShopCategory categ in subelements)
 				{
 					string localcategdir = InitLocalCategDir( categ );
 					if ( localcategdir != "" )
 					{
-						ObservableCollection<ShopElement>    subelemets_cat = categ.SubElements;
-						foreach (ShopProduct prod in subelemets_cat)
+						ObservableCollection<ShopElement>    subelements_cat = categ.SubElements;
+						foreach (ShopProduct prod in subelements_cat)
 						{
 							string localprodinfodir = InitLocalProdInfoDirs( prod, localcategdir );
 							if ( localprodinfodir != "" )

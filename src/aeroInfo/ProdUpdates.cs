@@ -61,8 +61,7 @@ namespace aeroInfo
             {
                 String line = reader.ReadLine();
                 line = line.Trim();
-                bool file = (line != "");
-                if (file)
+                if (line != "")
                 {
                     myNewVersionList += "" + line + ";";
                 }
@@ -96,8 +95,7 @@ namespace aeroInfo
                 +MultiLanguageProvider.Instance.GetValue("", "");
             if (myNumUpdates == 1)
             {
-                int pos = msg1.Length - 1;
-                msg1 = msg1.Remove(pos);
+                msg1 = msg1.Remove(msg1.Length - 1);
             }
             if (myNumUpdItms == 1)
             {
@@ -120,8 +118,7 @@ namespace aeroInfo
                 RequestMessage("", 1, 1, 60);
                 return;
             }
-            bool intet = fShop.HomeElement.InternetConnection;
-            if (!intet)
+            if (!fShop.HomeElement.InternetConnection)
             {
                 RequestMessage("", 1, 1, 60);
                 string msg=MultiLanguageProvider.Instance.GetValue("","");

@@ -15,7 +15,7 @@ namespace aeroInfo
 
         string ClientVersionDotString = "";
 
-        string NewVersionDotString = "";
+        string NewVersionNumString = "";
         
         string NewVersionDirString = "";
 
@@ -26,12 +26,12 @@ namespace aeroInfo
 
         public string NewVersion
         {
-            get { return NewVersionDotString; }
+            get { return NewVersionNumString; }
         }
 
         public string NewDotVersion
         {
-            get { return ConvertToDotVersion(NewVersionDotString); }
+            get { return ConvertToDotVersion(NewVersionNumString); }
         }
 
         public string NewVersionFileName
@@ -104,9 +104,9 @@ namespace aeroInfo
 
         public void CheckForUpdates()
         {
-            NewVersionDotString = "";
+            NewVersionNumString = "";
             string ClientVersionNumString = GetVersionNumFromString(ClientVersionDotString);
-            string UpdatedVersionDotString = "";
+            string NewestVersionNumString = "";
 
             FTPTransfer ftp = new aeroInfo.FTPTransfer();
             string Dir = "exe";
@@ -114,20 +114,20 @@ namespace aeroInfo
             if (DownloadFiles == null) DownloadFiles = new string[0];
             foreach (string sDownFile in DownloadFiles)
             {
-                string strUpdateFileName = "";
-                bool bDone = GetDotVersionFromFileName(sDownFile, ref strUpdateFileName);
-                string UpdatedVersionNumString = GetVersionNumFromString(strUpdateFileName);
-                int compareResultI = String.Compare(UpdatedVersionNumString, UpdatedVersionDotString);
+                string strUpdateVersionCode = "";
+                GetVersionCodeFromFileName(sDownFile, ref strUpdateVersionCode);
+                string UpdatedVersionNumString = GetVersionNumFromString(strUpdateVersionCode);
+                int compareResultI = String.Compare(UpdatedVersionNumString, NewestVersionNumString);
                 if (compareResultI > 0)
                 {
-                    UpdatedVersionDotString = UpdatedVersionNumString;
+                    NewestVersionNumString = UpdatedVersionNumString;
                     NewVersionFileString = sDownFile;
                 }
             }
-            int compareResultI2 = String.Compare(UpdatedVersionDotString, ClientVersionNumString);
+            int compareResultI2 = String.Compare(NewestVersionNumString, ClientVersionNumString);
             if (compareResultI2 > 0)
             {
-                NewVersionDotString = UpdatedVersionDotString;
+                NewVersionNumString = NewestVersionNumString;
             }
 
             Thread.Sleep(1000);
@@ -139,16 +139,15 @@ namespace aeroInfo
             char[] strArray = VersionsCodeString.ToCharArray();
             foreach (char item in strArray)
             {
-                char tmpChar = item;
-                if ((tmpChar >= '0') && (tmpChar <= '9'))
+                if ((item >= '0') && (item <= '9'))
                 {
-                    VersionNumString = VersionNumString + tmpChar;
+                    VersionNumString = VersionNumString + item;
                 }
             }
             return VersionNumString;
         }
 
-        private bool GetDotVersionFromFileName(string aFileName, ref string FileNameVersionCode)
+        private bool GetVersionCodeFromFileName(string aFileName, ref string FileNameVersionCode)
         {
             bool result = false;
             string[] strArray;
@@ -197,7 +196,7 @@ namespace aeroInfo
             try
             {
                 NewVersionFileString = "";
-                string DownloadDotString = "";
+                string DownloadNumString = "";
                 string ClientVersionNumString = GetVersionNumFromString(ClientVersionDotString);
                 NewVersionDirString = Directory.GetCurrentDirectory();
                 NewVersionDirString += @"\NewVersion\";
@@ -208,17 +207,17 @@ namespace aeroInfo
                     string[] VersionFiles = Directory.GetFiles(NewVersionDirString);
                     foreach (string NextVersionFile in VersionFiles)
                     {
-                        string CheckVersionFilePath = "";
+                        string CheckVersionCode = "";
 
-                        bool bDone = GetDotVersionFromFileName(Path.GetFileName(NextVersionFile), ref CheckVersionFilePath);
-                        string CheckVersionNumString = GetVersionNumFromString(CheckVersionFilePath);
+                        GetVersionCodeFromFileName(Path.GetFileName(NextVersionFile), ref CheckVersionCode);
+                        string CheckVersionNumString = GetVersionNumFromString(CheckVersionCode);
 
-                        if ((String.Compare(CheckVersionNumString, DownloadDotString) > 0) &&
+                        if ((String.Compare(CheckVersionNumString, DownloadNumString) > 0) &&
                             (String.Compare(CheckVersionNumString, ClientVersionNumString) > 0))
                         {
-                            DownloadDotString = CheckVersionNumString;
+                            DownloadNumString = CheckVersionNumString;
                             NewVersionFileString = NextVersionFile;
-                            NewVersionDotString = DownloadDotString;
+                            NewVersionNumString = DownloadNumString;
                         }
                         else
                         {
