@@ -36,8 +36,7 @@ namespace AeroApp
 
         public bool ReadSignDirFiles(string aSignDir)
         {
-            char[] cSignDir = new char[1000];
-            cSignDir = (aSignDir + "\0").ToCharArray();
+            char[] cSignDir = (aSignDir + "\0").ToCharArray();
             Int32 nSignDirSize = 10;
             StringBuilder strBuilder = new StringBuilder(nSignDirSize);
             for (Int32 i = 0; i < (nSignDirSize - 1); i++)
@@ -56,12 +55,9 @@ namespace AeroApp
                 return false;
             }
 
-            char[] cSignDir = new char[1000];
-            cSignDir = (aSignDir + "\0").ToCharArray();
-            char[] cPrivateKeyFilesPath = new char[300];
-            cPrivateKeyFilesPath = (anXmlPrivateKeyFilesPath + "\0").ToCharArray();
-            char[] cPublicKeyFilesPath = new char[300];
-            cPublicKeyFilesPath = (anXmlPublicKeyFilesPath + "\0").ToCharArray();
+            char[] cSignDir = (aSignDir + "\0").ToCharArray();
+            char[] cPrivateKeyFilesPath = (anXmlPrivateKeyFilesPath + "\0").ToCharArray();
+            char[] cPublicKeyFilesPath = (anXmlPublicKeyFilesPath + "\0").ToCharArray();
 
             Int32 nSignDirSize = 10;
             StringBuilder strSignDirBuilder = new StringBuilder(nSignDirSize);
@@ -83,8 +79,7 @@ namespace AeroApp
                 return false;
             }
 
-            char[] cEncryptedDir = new char[300];
-            cEncryptedDir = (aEncryptedDir + "\0").ToCharArray();
+            char[] cEncryptedDir = (aEncryptedDir + "\0").ToCharArray();
             string strCallHashWord = @"6E63726F";
             char[] cCallHashWord = (strCallHashWord + "\0").ToCharArray();
 
@@ -108,8 +103,7 @@ namespace AeroApp
                 return false;
             }
 
-            char[] cDecryptDir = new char[300];
-            cDecryptDir = (aDecryptDir + "\0").ToCharArray();
+            char[] cDecryptDir = (aDecryptDir + "\0").ToCharArray();
             string strCallHashWord = @"6E63726F";
             char[] cCallHashWord = (strCallHashWord + "\0").ToCharArray();
 

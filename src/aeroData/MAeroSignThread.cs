@@ -25,9 +25,9 @@ namespace aeroData
             set { prodPath = value; }
         }
 
-        public bool StartEncryptFiles(String ppth)
+        public bool StartEncryptFiles(String path)
         {
-            prodPath = ppth;
+            prodPath = path;
 
             if (Directory.Exists(prodPath)) 
             {
@@ -46,8 +46,8 @@ namespace aeroData
         //This function is executed in separated thread
         private void SeparatedThread()
         {
-            DirectorySigner ShopDataObject = new DirectorySigner();
-            ShopDataObject.EncryptDirFiles(prodPath);
+            DirectorySigner signer = new DirectorySigner();
+            signer.EncryptDirFiles(prodPath);
         }
     }
 }

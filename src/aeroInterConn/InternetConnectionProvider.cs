@@ -123,8 +123,7 @@ namespace aeroInterConn
             try
             {
                 WebRequest myWebRequest;
-                WebResponse myWebResponse;
-                
+
                 myWebRequest = WebRequest.Create("http://www.google.com");
                 myWebRequest.Credentials = CredentialCache.DefaultCredentials;
 
@@ -132,9 +131,7 @@ namespace aeroInterConn
 
                 Console.WriteLine(response.StatusDescription);
 
-                myWebResponse = (HttpWebResponse)response;
-
-                myWebResponse.Close();
+                response.Close();
 
                 InternetConnection = true;
             }

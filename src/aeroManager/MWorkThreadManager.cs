@@ -67,7 +67,7 @@ namespace aeroManager
 
             BreakThreadMessage += refBreakThreadMessage;      
             MessageListener.Instance.UpdateMessage = updateMessageFunc;
-            MessageListener.Instance.Init(); ;
+            MessageListener.Instance.Init();
         }
 
         public void Reset()

@@ -37,7 +37,7 @@ namespace aeroManager
 			if ( message != "Updating" )
 			{
 				message = MultiLanguageProvider.Instance.GetValue( "NoInternet", message );
-				Message = ( message == "" ) ? "" : message;
+				Message = message;
 			}
 			if ( (progressvalue != 0) && (nextprogressvalue != 0) )
 			{
