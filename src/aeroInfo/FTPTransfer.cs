@@ -188,7 +188,7 @@ namespace aeroInfo
             reqFTP.Method = WebRequestMethods.Ftp.UploadFile;
             reqFTP.UseBinary = true;
 
-            //获取上传文件大小
+            // the size of the file to upload
             reqFTP.ContentLength = fileInf.Length;
             int buffLength = 2048;
             byte[] buff = new byte[buffLength];

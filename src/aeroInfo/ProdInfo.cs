@@ -359,8 +359,8 @@ namespace aeroInfo
 					if ( (file.Name == null) || (file.Name == "") ) continue;
 					string [] splitfilename = file.Name.Split( '.' );
 					if ( splitfilename.Length <= 0 ) continue;
-					string extension = splitfilename[ 0 ];
-					if ( extension != s_ImageInfoName ) continue;
+					string basename = splitfilename[ 0 ];
+					if ( basename != s_ImageInfoName ) continue;
 					String_Image = localdir + '\\' + file.Name;
 					foundimage = true;
 					break;

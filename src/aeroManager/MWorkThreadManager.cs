@@ -23,7 +23,7 @@ namespace aeroManager
         }
 
         /// <summary>
-        /// 这个是系统提供的默认函数，什么也不做。当用户函数没有设置的时候mManager会指向本函数
+        /// The default function, which does nothing: BreakThreadMessage points at it when no user function is set.
         /// </summary>
         /// <returns></returns>
         public bool DummyBreakThreadMessage(bool _isEnd)
